@@ -1,0 +1,17 @@
+using Autofac;
+using RALNEZOInstaller.Mobile.Core;
+using TelvoNix.MagneticTool.Droid.Legacy;
+
+namespace TelvoNix.MagneticTool.Droid
+{
+    public class MagneticToolModuleInitializer : IModuleInitializer
+    {
+        /// <summary>
+        /// Registers this platform's export service and sensor service with the shared module.
+        /// </summary>
+        public void Initialize(ContainerBuilder container)
+        {
+            MagneticToolModule.Initialize<LegacyTestPhotosExportService, MagneticSensorService>(container);
+        }
+    }
+}
