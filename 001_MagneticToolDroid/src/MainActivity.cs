@@ -1,11 +1,9 @@
 using Android.App;
-using Android.Views;
 using Android.OS;
 using Android.Content;
 using Android.Content.PM;
 using DCSInstaller.Mobile.Core.Droid;
 using DCSInstaller.Mobile.Core.Droid.WebActivity;
-using DCSInstaller.Mobile.Core.Services;
 
 
 namespace MagneticTool.Droid

@@ -3,8 +3,6 @@ using Android.Runtime;
 using Android.App;
 using DCSInstaller.Mobile.Core;
 using DCSInstaller.Mobile.Core.Droid;
-using DCSInstaller.Mobile.Core.Infrastructure;
-using DCSInstaller.Mobile.Core.Services;
 
 namespace MagneticTool.Droid
 {

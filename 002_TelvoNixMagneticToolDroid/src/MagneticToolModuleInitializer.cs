@@ -1,5 +1,5 @@
 using Autofac;
-using RALNEZOInstaller.Mobile.Core;
+using DCSInstaller.Mobile.Core;
 using TelvoNix.MagneticTool.Droid.Legacy;
 
 namespace TelvoNix.MagneticTool.Droid

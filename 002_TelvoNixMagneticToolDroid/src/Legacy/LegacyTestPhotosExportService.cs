@@ -1,7 +1,7 @@
 using Android.Content;
 using Android.Preferences;
 using TelvoNix.MagneticTool.Legacy;
-using RALNEZOInstaller.Mobile.Core.Helpers;
+using DCSInstaller.Mobile.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,7 @@ namespace TelvoNix.MagneticTool.Droid.Legacy
 {
     public class LegacyTestPhotosExportService : ILegacyTestPhotosExportService
     {
-        static readonly string legacyPhotosFolderPath = Path.Combine(RALNEZOInstaller.Mobile.Core.App.GetFileRoot(), "Legacy");
+        static readonly string legacyPhotosFolderPath = Path.Combine(DCSInstaller.Mobile.Core.App.GetFileRoot(), "Legacy");
 
         static readonly string legacyPhotosZipFilePath = Path.Combine(legacyPhotosFolderPath, "TestPhotos.zip");
 
@@ -43,7 +43,7 @@ namespace TelvoNix.MagneticTool.Droid.Legacy
             }
             catch (Exception ex)
             {
-                RALNEZOInstaller.Mobile.Core.App.LogError("Error in reading and deserializing legacy tests from preferences. " + ex.Message + " " + ex.StackTrace);
+                DCSInstaller.Mobile.Core.App.LogError("Error in reading and deserializing legacy tests from preferences. " + ex.Message + " " + ex.StackTrace);
             }
 
             // CreateNew throws if the file appeared after the check above, so an existing archive
@@ -70,7 +70,7 @@ namespace TelvoNix.MagneticTool.Droid.Legacy
                     {
                         // A bad recording is logged and skipped so the rest still reach the
                         // archive.
-                        RALNEZOInstaller.Mobile.Core.App.LogError("Error in exporting legacy tests. " + ex.Message + " " + ex.StackTrace);
+                        DCSInstaller.Mobile.Core.App.LogError("Error in exporting legacy tests. " + ex.Message + " " + ex.StackTrace);
                     }
                 }
             }

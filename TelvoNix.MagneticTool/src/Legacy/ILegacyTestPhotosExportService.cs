@@ -1,0 +1,8 @@
+namespace TelvoNix.MagneticTool.Legacy
+{
+    public interface ILegacyTestPhotosExportService
+    {
+        string GetLegacyPhotosFilePath();
+        bool IsLegacyPhotosAvailable();
+    }
+}

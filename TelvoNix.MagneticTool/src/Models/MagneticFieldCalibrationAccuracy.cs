@@ -1,0 +1,10 @@
+namespace TelvoNix.MagneticTool.Models
+{
+    public enum MagneticFieldCalibrationAccuracy
+    {
+        UNRELIABLE,
+        LOW,
+        MEDIUM,
+        HIGH
+    }
+}
