@@ -141,7 +141,7 @@ namespace MagneticTool.Tests
         public async Task StrongFieldIsUnreliableOnlyAfter15SecondsUnreliable()
         {
             device.Play(SensorStatus.Unreliable, 50, 50, 50);
-            await Task.Delay(TimeSpan.FromSeconds(15));
+            await Task.Delay(TimeSpan.FromSeconds(15.5));
             device.Play(SensorStatus.Unreliable, 50, 50, 50);
             device.Play(SensorStatus.Unreliable, 40, 40, 39);
             device.Play(SensorStatus.AccuracyHigh, 50, 50, 50);
