@@ -41,7 +41,11 @@ namespace MagneticTool.Tests
 
         public static MainActivity Screen => screen.Value;
 
-        public static T Resolve<T>() => screen.Value != null ? App.Container.Resolve<T>() : default;
+        public static T Resolve<T>()
+        {
+            _ = Screen;
+            return App.Container.Resolve<T>();
+        }
     }
 
     public class AppTests

@@ -11,6 +11,7 @@ namespace TelvoNix.MagneticTool
         bool IsMonitoring { get; }
 
         void Start(SensorSpeed sensorSpeed = SensorSpeed.Game);
+
         void Stop();
     }
 }

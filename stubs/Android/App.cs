@@ -43,11 +43,17 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
+
         public string Theme { get; set; }
+
         public bool MainLauncher { get; set; }
+
         public bool NoHistory { get; set; }
+
         public ScreenOrientation ScreenOrientation { get; set; }
+
         public ConfigChanges ConfigurationChanges { get; set; }
+
         public bool HardwareAccelerated { get; set; }
     }
 
@@ -55,6 +61,7 @@ namespace Android.App
     public sealed class ApplicationAttribute : Attribute
     {
         public bool Debuggable { get; set; }
+
         public bool UsesCleartextTraffic { get; set; }
     }
 }

@@ -13,24 +13,33 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string SensorService = "sensor";
+
         static readonly SensorManager sensorManager = new SensorManager();
+
         internal static string DataDir => Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+
         public string PackageName => (string)XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root.Attribute("package");
+
         public Resources Resources => new Resources(this);
+
         public string GetString(int resId) => Resources.GetString(resId);
+
         public Java.Lang.Object GetSystemService(string name) => name == SensorService ? sensorManager : null;
     }
 
     public interface ISharedPreferences
     {
         string GetString(string key, string defValue);
+
         ISharedPreferencesEditor Edit();
     }
 
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor PutString(string key, string value);
+
         ISharedPreferencesEditor Remove(string key);
+
         bool Commit();
     }
 
@@ -38,10 +47,15 @@ namespace Android.Content
     sealed class SharedPreferences : ISharedPreferences
     {
         readonly string path;
+
         internal SharedPreferences(string path) => this.path = path;
+
         XElement Load() => File.Exists(path) ? XDocument.Load(path, LoadOptions.PreserveWhitespace).Root : new XElement("map");
+
         IEnumerable<XElement> Entries(XElement map, string key) => map.Elements().Where(e => (string)e.Attribute("name") == key);
+
         public string GetString(string key, string defValue) => (string)Entries(Load(), key).FirstOrDefault(e => e.Name == "string") ?? defValue;
+
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         sealed class Editor : ISharedPreferencesEditor
@@ -85,8 +99,11 @@ namespace Android.Content.Res
     public class Resources
     {
         readonly Type resource;
+
         internal Resources(Context context) => resource = context.GetType().Assembly.GetTypes().Single(t => t.Name == "Resource" && !t.IsNested);
+
         public bool GetBoolean(int id) => bool.Parse(Value(id, "Boolean", "bool"));
+
         public string GetString(int id) => Value(id, "String", "string");
 
         string Value(int id, string kind, string tag)

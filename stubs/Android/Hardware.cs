@@ -11,6 +11,7 @@ namespace Android.Hardware
 
         // Each registered listener with the status that it was last told.
         readonly Dictionary<ISensorEventListener, SensorStatus?> listeners = new Dictionary<ISensorEventListener, SensorStatus?>();
+
         public Sensor GetDefaultSensor(SensorType type) => type == SensorType.MagneticField ? magnetometer : null;
 
         public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay samplingPeriod)
@@ -50,6 +51,7 @@ namespace Android.Hardware
     public interface ISensorEventListener
     {
         void OnAccuracyChanged(Sensor sensor, [GeneratedEnum] SensorStatus accuracy);
+
         void OnSensorChanged(SensorEvent e);
     }
 

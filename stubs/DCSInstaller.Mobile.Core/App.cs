@@ -11,7 +11,9 @@ namespace DCSInstaller.Mobile.Core
     public class AppConfig
     {
         public string DcsInstallerWebAppBaseUrl { get; set; }
+
         public string DcsInstallerApiHost { get; set; }
+
         public string DcsInstallerInstabugToken { get; set; }
     }
 
@@ -49,7 +51,9 @@ namespace DCSInstaller.Mobile.Core
         }
 
         internal static void Debug(Func<object> message) => OnDebugOutput?.Invoke(message);
+
         public static string GetFileRoot() => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "files");
+
         public static void LogError(string message) => Console.Error.WriteLine(message);
     }
 }

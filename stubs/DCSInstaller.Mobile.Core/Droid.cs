@@ -13,11 +13,9 @@ namespace DCSInstaller.Mobile.Core.Droid
 {
     public class AndroidHost : IHost
     {
-        public static Application Application { get; private set; }
-
+        // Nothing that this app's jobs use is kept by the host.
         public static void Initialize(Application application, AppConfig config)
         {
-            Application = application;
         }
     }
 }

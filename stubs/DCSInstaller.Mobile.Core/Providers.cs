@@ -11,6 +11,7 @@ namespace DCSInstaller.Mobile.Core.Providers
     public class EmbeddedResourceProvider
     {
         readonly Assembly assembly;
+
         public EmbeddedResourceProvider(Assembly assembly) => this.assembly = assembly;
 
         // The file embedded under that path (folders joined by dots), or null.
@@ -21,6 +22,7 @@ namespace DCSInstaller.Mobile.Core.Providers
     public class LocaleProvider : IDisposable
     {
         readonly Stream stream;
+
         public LocaleProvider(Assembly assembly, string name) => stream = assembly.GetManifestResourceStream(name);
 
         public JToken Locale { get; private set; }

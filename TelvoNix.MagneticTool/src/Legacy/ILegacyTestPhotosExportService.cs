@@ -3,6 +3,7 @@ namespace TelvoNix.MagneticTool.Legacy
     public interface ILegacyTestPhotosExportService
     {
         string GetLegacyPhotosFilePath();
+
         bool IsLegacyPhotosAvailable();
     }
 }
