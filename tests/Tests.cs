@@ -216,5 +216,14 @@ namespace MagneticTool.Tests
             Assert.Empty(archive.Entries);
             Assert.Null(Preferences.GetString("RecordingsKey", null));
         }
+
+        [Fact]
+        public void UnreadableKeptValueStaysKept()
+        {
+            Preferences.Edit().PutString("RecordingsKey", "[{").Commit();
+            Assert.Null(export.GetLegacyPhotosFilePath());
+            Assert.False(File.Exists(Archive));
+            Assert.Equal("[{", Preferences.GetString("RecordingsKey", null));
+        }
     }
 }

@@ -44,6 +44,7 @@ namespace TelvoNix.MagneticTool.Droid.Legacy
             catch (Exception ex)
             {
                 DCSInstaller.Mobile.Core.App.LogError("Error in reading and deserializing legacy tests from preferences. " + ex.Message + " " + ex.StackTrace);
+                return null;
             }
 
             // CreateNew throws if the file appeared after the check above, so an existing archive
