@@ -35,7 +35,7 @@ namespace MagneticTool.Droid
             // The host is initialized before the module initializer, which is given the same
             // config.
             AndroidHost.Initialize(this, config);
-            AppInitializer.Inistialize<AndroidHost, TelvoNix.MagneticTool.Droid.MagneticToolModuleInitializer>(config);
+            AppInitializer.Initialize<AndroidHost, TelvoNix.MagneticTool.Droid.MagneticToolModuleInitializer>(config);
 
             App.OnDebugOutput = DebugOutput;
         }

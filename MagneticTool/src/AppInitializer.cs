@@ -7,7 +7,7 @@ namespace MagneticTool
 {
   public static class AppInitializer
   {
-    public static void Inistialize<Host, PlatformInitializer>(AppConfig configs)
+    public static void Initialize<Host, PlatformInitializer>(AppConfig configs)
         where Host : IHost
         where PlatformInitializer : IModuleInitializer, new()
     {
