@@ -14,7 +14,7 @@ namespace TelvoNix.MagneticTool.Droid
         /// Every status other than medium or high, including unknown values, maps to LOW, so
         /// callers always get a defined accuracy.
         /// </summary>
-        public static Models.MagneticFieldCalibrationAccuracy ToAccuranyGeneralModel(this SensorStatus sensorStatus)
+        public static Models.MagneticFieldCalibrationAccuracy ToAccuracyGeneralModel(this SensorStatus sensorStatus)
         {
             switch (sensorStatus)
             {
@@ -62,7 +62,7 @@ namespace TelvoNix.MagneticTool.Droid
         /// <summary>
         /// Static, so the count is shared by every instance of the service, not kept per instance.
         /// </summary>
-        public static int MagnetroListenersCount { get; protected set; } = 0;
+        public static int MagnetometerListenersCount { get; protected set; } = 0;
 
         const SensorSpeed DefaultSensorSpeed = SensorSpeed.Game;
 
@@ -105,16 +105,16 @@ namespace TelvoNix.MagneticTool.Droid
             add
             {
                 // Counting happens on every add, so adding the same handler twice counts twice.
-                MagnetroListenersCount++;
+                MagnetometerListenersCount++;
                 ReadingChangedInternal += value;
             }
             remove
             {
                 ReadingChangedInternal -= value;
-                MagnetroListenersCount--;
+                MagnetometerListenersCount--;
                 // Removing the last listener stops the sensor; Start is never called here and must
                 // be called separately.
-                if (MagnetroListenersCount <= 0)
+                if (MagnetometerListenersCount <= 0)
                     Stop();
             }
         }
@@ -170,7 +170,7 @@ namespace TelvoNix.MagneticTool.Droid
                 OnAccuracyChanged(null, e.Accuracy);
             }
 
-            MagneticTool.MagnitudeCalculations.MagneticField magField = e.ToMagneticField(currentSensorStatus.Value.ToAccuranyGeneralModel());
+            MagneticTool.MagnitudeCalculations.MagneticField magField = e.ToMagneticField(currentSensorStatus.Value.ToAccuracyGeneralModel());
 
             if (lastUnreliableSensorStatus.HasValue)
             {
@@ -194,7 +194,7 @@ namespace TelvoNix.MagneticTool.Droid
 
     }
 
-    static class SensorSpeenExtension
+    static class SensorSpeedExtension
     {
         /// <summary>
         /// Any unlisted speed falls through to the platform's Normal delay, the same as Default.
