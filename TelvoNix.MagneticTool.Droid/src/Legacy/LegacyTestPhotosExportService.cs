@@ -86,7 +86,7 @@ namespace TelvoNix.MagneticTool.Droid.Legacy
         public bool IsLegacyPhotosAvailable()
         {
             var sharedPrefs = PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context);
-            var oldRecordings = sharedPrefs.GetString("RecordingsKey", string.Empty);
+            var oldRecordings = sharedPrefs.GetString(recordingsKey, string.Empty);
             // An empty preference string counts as no legacy data, but "[]" still counts as
             // available.
             return File.Exists(legacyPhotosZipFilePath) || !string.IsNullOrEmpty(oldRecordings);
