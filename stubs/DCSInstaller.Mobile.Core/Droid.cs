@@ -13,7 +13,7 @@ namespace DCSInstaller.Mobile.Core.Droid
 {
     public class AndroidHost : IHost
     {
-        // Nothing that this app's jobs use is kept by the host.
+        // Nothing that this app uses is kept by the host.
         public static void Initialize(Application application, AppConfig config)
         {
         }
