@@ -4,7 +4,6 @@ using Android.Hardware;
 using Android.Runtime;
 using System;
 using Xamarin.Essentials;
-using Extensions = TelvoNix.MagneticTool.Droid.Extensions;
 
 namespace TelvoNix.MagneticTool.Droid
 {
